@@ -109,8 +109,8 @@ public class GameScript : MonoBehaviour {
     /// </summary>
     Material PinMat,PinMat1;
     /// <summary>
-    /// Index into PinColors used for particle colour in the second stage; it is normally two ahead
-    /// of the first-stage pin colour.
+    /// Index into PinColors used for particle colour in the second stage; it is two ahead of the
+    /// first-stage pin colour, wrapping past 15, and matches PinMat1.
     /// </summary>
     int myPinColor;
     GameObject singleObstacle,singleObstacle1, doubleObstacle, doubleObstacle1,do1, do1_1, do2, do2_1;
@@ -376,7 +376,7 @@ public class GameScript : MonoBehaviour {
                     PinMat = PinMaterials[8]; PinMat1 = PinMaterials[10];
                     BossPin.GetComponent<MeshRenderer>().material = PinMat;
                     BossPin1.GetComponent<MeshRenderer>().material = PinMat1;
-                    myPinColor = 2;
+                    myPinColor = 10;
                     foreach (Material m in particleMats)
                     {
                         m.color = PinColors[8];
@@ -408,7 +408,7 @@ public class GameScript : MonoBehaviour {
                     PinMat = PinMaterials[9]; PinMat1 = PinMaterials[11];
                     BossPin.GetComponent<MeshRenderer>().material = PinMat;
                     BossPin1.GetComponent<MeshRenderer>().material = PinMat1;
-                    myPinColor = 3;
+                    myPinColor = 11;
                     foreach (Material m in particleMats)
                     {
                         m.color = PinColors[9]; 
@@ -427,7 +427,7 @@ public class GameScript : MonoBehaviour {
                     PinMat = PinMaterials[10]; PinMat1 = PinMaterials[12];
                     BossPin.GetComponent<MeshRenderer>().material = PinMat;
                     BossPin1.GetComponent<MeshRenderer>().material = PinMat1;
-                    myPinColor = 4;
+                    myPinColor = 12;
                     foreach (Material m in particleMats)
                     {
                         m.color = PinColors[10]; 
@@ -446,7 +446,7 @@ public class GameScript : MonoBehaviour {
                     PinMat = PinMaterials[11]; PinMat1 = PinMaterials[13];
                     BossPin.GetComponent<MeshRenderer>().material = PinMat;
                     BossPin1.GetComponent<MeshRenderer>().material = PinMat1;
-                    myPinColor = 5;
+                    myPinColor = 13;
                     foreach (Material m in particleMats)
                     {
                         m.color = PinColors[11]; 
@@ -465,7 +465,7 @@ public class GameScript : MonoBehaviour {
                     PinMat = PinMaterials[12]; PinMat1 = PinMaterials[14];
                     BossPin.GetComponent<MeshRenderer>().material = PinMat;
                     BossPin1.GetComponent<MeshRenderer>().material = PinMat1;
-                    myPinColor = 6;
+                    myPinColor = 14;
                     foreach (Material m in particleMats)
                     {
                         m.color = PinColors[12]; 
@@ -484,7 +484,7 @@ public class GameScript : MonoBehaviour {
                     PinMat = PinMaterials[13]; PinMat1 = PinMaterials[15];
                     BossPin.GetComponent<MeshRenderer>().material = PinMat;
                     BossPin1.GetComponent<MeshRenderer>().material = PinMat1;
-                    myPinColor = 7;
+                    myPinColor = 15;
                     foreach (Material m in particleMats)
                     {
                         m.color = PinColors[13];
