@@ -14,6 +14,9 @@ public static class Program
     const string Commands = "tap, wait SECONDS, platform, stages, pass, chance, bottles N, " +
         "continue, cancel, restart, next, ratenow, ratelater";
 
+    /// <summary>The scene's GameScript, a new one after each reload.</summary>
+    public static GameScript Script => GameObject.Find("GameScript").GetComponent<GameScript>();
+
     public static void Main()
     {
         Engine.Boot(SceneBuilder.Build);
@@ -31,7 +34,7 @@ public static class Program
     /// <summary>Carries out one command and runs one frame after it, or the frames of a wait.</summary>
     public static bool Run(params string[] words)
     {
-        GameScript script = GameObject.Find("GameScript").GetComponent<GameScript>();
+        GameScript script = Script;
         GameManager manager = GameManager.Instance;
         string argument = words.Length > 1 ? words[1] : "";
         switch (words[0])
@@ -75,7 +78,7 @@ public static class Program
 
     static string Status()
     {
-        GameScript s = GameObject.Find("GameScript").GetComponent<GameScript>();
+        GameScript s = Script;
         GameManager m = GameManager.Instance;
         var screens = new[] { s.blackOverlay, s.guideText, s.MainLevelText, s.LevelNumberText, s.BestScoreText,
             s.BestCountText, s.LevelCountText, s.FireBtn, s.LevelPassText, s.LevelFailText, s.PercentageText,

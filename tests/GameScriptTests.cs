@@ -15,7 +15,7 @@ public class GameScriptTests
 {
     readonly StringWriter log = new StringWriter();
 
-    static GameScript Script => GameObject.Find("GameScript").GetComponent<GameScript>();
+    static GameScript Script => Program.Script;
     static GameManager Manager => GameManager.Instance;
     static string TextOf(GameObject g) => g.GetComponent<Text>().text;
     static GameObject[] Bottles => GameObject.FindGameObjectsWithTag("bottle");

@@ -62,13 +62,13 @@ namespace UnityEngine
         internal static Action<int> buildScene;
         internal static int frameCount;
 
-        /// <summary>Starts a new run: clears every object, the time and the saved preferences, then
-        /// loads scene 0 through buildScene, which SceneManager.LoadScene calls on every load.</summary>
+        /// <summary>Starts a new run: clears the time and the saved preferences, then loads scene 0,
+        /// which this time destroys every object, kept ones too; LoadScene builds through buildScene.</summary>
         public static void Boot(Action<int> buildScene)
         {
-            foreach (GameObject g in GameObject.all.Where(g => g.transform.parent == null).ToArray())
+            foreach (GameObject g in GameObject.all)
             {
-                g.DestroyNow();
+                g.keptOnLoad = false;
             }
             behaviours.Clear();
             pendingDestroy.Clear();
