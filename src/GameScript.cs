@@ -1134,6 +1134,8 @@ public class GameScript : MonoBehaviour {
     public void CancelFunction()
     {
         GameManager.Instance.continuedAlready = false;
+        // Closes the second chance, so the countdown in Update stops and fails the level only once.
+        GameManager.Instance.secondChance = false;
         // Mirrors RestartGame: every second failure shows an ad, alternating networks through the
         // shared adcount, and resets the completion count.
         GameManager.Instance.levelFailedCount++;

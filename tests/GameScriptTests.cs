@@ -254,6 +254,8 @@ public class GameScriptTests
         Assert.True(s.LevelFailText.activeSelf);
         Assert.False(s.continueBtn.activeSelf);
         Assert.InRange(s.ChanceTime.fillAmount, 0.9f, 1f);
+        Engine.Wait(5.1f);
+        Assert.Equal(1, Manager.levelFailedCount);
     }
 
     [Fact]
