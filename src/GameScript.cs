@@ -165,7 +165,7 @@ public class GameScript : MonoBehaviour {
             // Each bottle gets its own break particle child at its local origin, tilted -90
             // degrees on x. Its colour comes from the shared particleMats, which
             // ChoosingDifficulty and ChangeStages tint.
-            GameObject particle = Instantiate(bottleBreakParticles, g.transform) as GameObject;
+            GameObject particle = Instantiate(bottleBreakParticles, g.transform);
             particle.transform.localPosition = Vector3.zero; particle.transform.localRotation = Quaternion.Euler(-90, 0, 0);
         }
     }
@@ -1167,7 +1167,7 @@ public class GameScript : MonoBehaviour {
         PercentageText.SetActive(true);
         // Progress is the share of 96 bottles broken, cut to a whole number. For example, 50
         // bottles gives (50 / 96) * 100 ≈ 52.08, shown as 52%.
-        int result = (int)(((float)GameManager.Instance.bottleCount / 96f) * 100);
+        int result = (int)((GameManager.Instance.bottleCount / 96f) * 100);
         PercentageText.GetComponent<Text>().text = result.ToString() + "%";
         // Freezes scaled time until RestartGame or a continue sets it back to 1.
         Time.timeScale = 0f;
@@ -1227,7 +1227,7 @@ public class GameScript : MonoBehaviour {
         // material.
         foreach (GameObject g in allBottles)
         {
-            if (g.GetComponent<MeshRenderer>().enabled != false)
+            if (g.GetComponent<MeshRenderer>().enabled)
             {
                 g.GetComponent<MeshRenderer>().material = PinMat1;
             }
